@@ -350,10 +350,8 @@ namespace EvnoMex
                 textBox_Dfs23NameIn.Text = Path.GetFileName(filename);
                 string filepath = Path.GetDirectoryName(filename);
 
-                // The path comes from the previous dfs file, since FilePath is set only further
-                // down.
-                _currentRegistration.FilePath[2] = _dfs2FileIn.FilePath;
-                UpdateInitialDir(_dfs2FileIn.FilePath);
+                _currentRegistration.FilePath[2] = filepath;
+                UpdateInitialDir(filepath);
                 updateComboBox_Path(filepath, 1);
 
                 _logfile.Open(filepath, textBox_Dfs23NameIn.Text,"Log file created by Shape_plus_dfs23_to_dfs0.exe");
@@ -398,7 +396,7 @@ namespace EvnoMex
                         if (_dfs3FileIn.OkHeader)
                         {
                             //Fillup Dfs3/Z-Layer Index
-                            textBox_Dfs23ProjIn.Text = _dfs2FileIn.ProjName;
+                            textBox_Dfs23ProjIn.Text = _dfs3FileIn.ProjName;
                             groupBox_layerIndex.Enabled = true;
                             comboBox_Convention_SelectedIndexChanged(null, null);
                             logMessage = "Input dfs3 file read successfully";
@@ -422,9 +420,8 @@ namespace EvnoMex
                         //Set-up items
                         comboBox_Dfs23Item.Items.Clear();
                         comboBox_Dfs23Item.MaxDropDownItems = 10;
-                        // Fewer than ten items size the list to the items plus one for "All", and
-                        // a single item gives a height of one.
-                        if (_dfs2FileIn.nI < 10) comboBox_Dfs23Item.MaxDropDownItems = _dfs2FileIn.nI + (_dfs2FileIn.nI > 1 ? 1 : 0);
+                        // Fewer than ten items size the list to the items plus one for "All".
+                        if (_dfs2FileIn.nI < 10) comboBox_Dfs23Item.MaxDropDownItems = _dfs2FileIn.nI + 1;
                         for (int i = 0; i < _dfs2FileIn.nI; i++)
                         {
                             comboBox_Dfs23Item.Items.Add(_dfs2FileIn.ListI[i]);
@@ -734,7 +731,7 @@ namespace EvnoMex
                 // it when the file was loaded.
                 for (int j2 = 0; j2 < (dfsAll ? _dfs2FileIn.nI : 1); j2++)
                 {
-                    _dfs3FileIn.kI = dfsAll ? j2 : _dfs2FileIn.kI;
+                    _dfs2FileIn.kI = _dfs3FileIn.kI = dfsAll ? j2 : comboBox_Dfs23Item.SelectedIndex;
 
                     float[] values;
                     var newValuesAll = Math2D.Uniform(_nXYfs, _dfs2FileIn.nT, _dfs2FileIn.NoDataValue);
@@ -831,6 +828,7 @@ namespace EvnoMex
                 //Multiples Files
                 foreach (float[,] dfs0Value in dfs0Values)
                 {
+                    if (dfsAll) _dfs2FileIn.kI = r - 1; //Item of this dfs0 value set
                     for (int p = 0; p < nListXY; p++)
                     {
                         if (abortOnEscape()) return;
@@ -856,6 +854,7 @@ namespace EvnoMex
                 //Only one file
                 foreach (float[,] dfs0Value in dfs0Values)
                 {
+                    if (dfsAll) _dfs2FileIn.kI = r - 1; //Item of this dfs0 value set
                     if (abortOnEscape()) return;
                     logMessage = "Writing dfs0 file ...";
                     toolStripStatusLabel1.Text = logMessage;
@@ -1118,8 +1117,7 @@ namespace EvnoMex
             for (int i = 0; i < _dfs0FileOut.nI; i++)
             {
                 _dfs0FileOut.NameI[i] = (header[i] == null || header[i] == "") ? "Item " + i.ToString() : header[i];
-                // Every item takes the quantity of the item last processed, so with "All" all
-                // outputs get the last item's quantity.
+                // Every item takes the quantity of the grid item kI that the values come from.
                 _dfs0FileOut.QuantityI[i] = _dfs2FileIn.QuantityI[_dfs2FileIn.kI];
                 _dfs0FileOut.DataValueTypeI[i] = DataValueType.Instantaneous;
             }
