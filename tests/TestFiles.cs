@@ -74,7 +74,7 @@ namespace EvnoMex.Tests
         }
 
         /// <summary>
-        /// Item names, quantities and values (items by steps) of a dfs0 file in Dir
+        /// Item names, quantities and values (items by steps) of a dfs0 file; its time axis is the grids'
         /// </summary>
         protected static (string[] names, string[] items, float[,] values) ReadDfs0(string path)
         {

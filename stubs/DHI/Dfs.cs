@@ -42,32 +42,26 @@ namespace DHI.Generic.MikeZero.DFS
         public int NumberOfTimeSteps { get; internal set; }
     }
 
-    /// <summary>Equidistant spatial axis of dimension 0, 2 or 3</summary>
+    /// <summary>Equidistant spatial axis of dimension 0, 2 or 3, as the numbers of its Axis line</summary>
     public class DfsAxisEq
     {
-        internal DfsAxisEq(double[] a)
+        private readonly double[] _numbers;
+
+        internal DfsAxisEq(double[] numbers)
         {
-            Dimension = (int)a[0];
-            XCount = Dimension > 0 ? (int)a[1] : 1;
-            YCount = Dimension > 0 ? (int)a[2] : 1;
-            ZCount = Dimension == 3 ? (int)a[3] : 1;
-            Dx = Dimension > 0 ? a[Dimension + 1] : 0;
-            Dy = Dimension > 0 ? a[Dimension + 2] : 0;
-            Dz = Dimension == 3 ? a[6] : 0;
+            _numbers = numbers;
         }
 
-        public int Dimension { get; }
-        public int XCount { get; }
-        public int YCount { get; }
-        public int ZCount { get; }
-        public double Dx { get; }
-        public double Dy { get; }
-        public double Dz { get; }
+        public int Dimension => (int)_numbers[0];
+        public int XCount => Dimension > 0 ? (int)_numbers[1] : 1;
+        public int YCount => Dimension > 0 ? (int)_numbers[2] : 1;
+        public int ZCount => Dimension == 3 ? (int)_numbers[3] : 1;
+        public double Dx => Dimension > 0 ? _numbers[Dimension + 1] : 0;
+        public double Dy => Dimension > 0 ? _numbers[Dimension + 2] : 0;
 
         public override string ToString()
         {
-            if (Dimension == 0) return "0";
-            return string.Join(" ", (Dimension == 2 ? new double[] { 2, XCount, YCount, Dx, Dy } : new double[] { 3, XCount, YCount, ZCount, Dx, Dy, Dz }).Select(v => v.ToString("R", CultureInfo.InvariantCulture)));
+            return string.Join(" ", _numbers.Select(v => v.ToString("R", CultureInfo.InvariantCulture)));
         }
     }
 
