@@ -67,7 +67,7 @@ namespace DHI.Generic.MikeZero.DFS
 
     public class DfsFileInfo
     {
-        public string FileTitle { get; internal set; }
+        internal string FileTitle { get; set; }
         public DfsProjection Projection { get; internal set; }
         public DfsEqCalendarAxis TimeAxis { get; internal set; }
         public float DeleteValueFloat { get; internal set; }
@@ -77,7 +77,7 @@ namespace DHI.Generic.MikeZero.DFS
     {
         public string Name { get; internal set; }
         public eumQuantity Quantity { get; internal set; }
-        public DataValueType ValueType { get; internal set; }
+        internal DataValueType ValueType { get; set; }
         public DfsAxisEq SpatialAxis { get; internal set; }
     }
 
