@@ -493,7 +493,7 @@ namespace EvnoMex
             _logfile.WriteLine(label_Dfs23ProjIn.Text + " " + textBox_Dfs23ProjIn.Text);
             _logfile.WriteLine("Spatial Interpolation:");
             _logfile.WriteLine(label_RM.Text + " " + comboBox_RM.Items[comboBox_RM.SelectedIndex].ToString());
-            if (groupBox_layerIndex.Enabled)
+            if (_dfs3FileIn.OkHeader)
             {
                 _logfile.WriteLine(label_Convention.Text + " " + comboBox_Convention.Items[comboBox_Convention.SelectedIndex].ToString());
                 _logfile.WriteLine(label_DefaultLayerIndex.Text + " " + numericUpDown_DefaultLayerIndex.Value.ToString());

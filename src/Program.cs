@@ -14,6 +14,7 @@ namespace EvnoMex
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            args = Array.ConvertAll(args, System.IO.Path.GetFullPath);
             var form = new FormShape_plus_dfs23_to_dfs0(args);
             if (!form.IsDisposed) Application.Run(form);
         }

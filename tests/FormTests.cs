@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -12,10 +14,22 @@ namespace EvnoMex.Tests
     public class FormTests : TestFiles
     {
         [Fact]
-        public void CommandLineRunWritesCsvAndDfs0WithNearestNeighbourAndCloses()
+        public void CommandLineRunInTheDataFolderWritesCsvAndDfs0WithNearestNeighbourAndCloses()
         {
-            string shape = Shape(150, 120, "S1", 0), grid = Grid(0);
-            OnFormThread(() => Assert.True(new FormShape_plus_dfs23_to_dfs0(new[] { shape, grid }).IsDisposed));
+            Shape(150, 120, "S1", 0);
+            Grid(0);
+            string current = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Dir;
+            try
+            {
+                // Program.Main returns only once the form has closed itself.
+                MethodInfo main = typeof(FormShape_plus_dfs23_to_dfs0).Assembly.GetType("EvnoMex.Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
+                OnFormThread(() => main.Invoke(null, new object[] { new[] { "points.shp", "grid.dfs2" } }));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = current;
+            }
 
             string[] csv = File.ReadAllLines(Path.Combine(Dir, "grid.dfs2_1.csv"));
             Assert.Equal("kT,Date,kI,Item,S1", csv[1]);
@@ -84,9 +98,26 @@ namespace EvnoMex.Tests
             }));
 
             Assert.Equal("NON-UTM", projection);
+            Assert.Contains("Convention: Index = " + convention + " corresponds to " + (convention == 0 ? "bottom" : "top") + " layer", File.ReadAllLines(Path.Combine(Dir, "grid.dfs3.log")));
             var dfs0 = ReadDfs0(Path.Combine(Dir, "grid.dfs3_2_1.dfs0"));
             Assert.Equal(new[] { "eumIRainfall" }, dfs0.items);
             Assert.Equal(new float[,] { { value, value + 100 } }, dfs0.values);
+        }
+
+        [Fact]
+        public void EscapeAbortsTheExtractionBeforeAnyDfs0File()
+        {
+            string shape = Shape(150, 120, "S1", 0), grid = Grid(0);
+            OnFormThread(() => RunWindow(shape, grid, form =>
+            {
+                // Queued on the form's handle; runs at the first DoEvents of the Create handler, after it has reset the flag.
+                _ = form.Handle;
+                MethodInfo keyDown = form.GetType().GetMethod("FormShape_plus_dfs23_to_dfs0_KeyDown", BindingFlags.NonPublic | BindingFlags.Instance);
+                form.BeginInvoke(new Action(() => keyDown.Invoke(form, new object[] { form, new KeyEventArgs(Keys.Escape) })));
+            }));
+
+            Assert.Equal("Process aborted by user...", File.ReadLines(Path.Combine(Dir, "grid.dfs2.log")).Last());
+            Assert.Empty(Directory.GetFiles(Dir, "*.dfs0"));
         }
 
         [Fact]
