@@ -1035,11 +1035,11 @@ namespace EvnoMex
                 for (long i = 0; i < header.Length; i++)
                 {
                     // Nearest neighbour shows whole cell indexes and bilinear shows two decimals,
-                    // matching how each method reads the grid.
-                    string xs = comboBox_RM.SelectedIndex == 0 ? Math.Round(_fsKX[i]).ToString("0") : Math.Round(_fsKX[i], 2).ToString("0.00");
-                    string ys = comboBox_RM.SelectedIndex == 0 ? Math.Round(_fsKY[i]).ToString("0") : Math.Round(_fsKY[i], 2).ToString("0.00");
-                    // The third part of the dfs3 header is the item index of the column with the
-                    // same position, not the station's layer.
+                    // matching how each method reads the grid; numbers keep a decimal point.
+                    string xs = comboBox_RM.SelectedIndex == 0 ? Math.Round(_fsKX[i]).ToString("0") : Math.Round(_fsKX[i], 2).ToString("0.00", CultureInfo.InvariantCulture);
+                    string ys = comboBox_RM.SelectedIndex == 0 ? Math.Round(_fsKY[i]).ToString("0") : Math.Round(_fsKY[i], 2).ToString("0.00", CultureInfo.InvariantCulture);
+                    // The third part of the dfs3 header is the station's layer index (kz, passed
+                    // as KZp).
                     logMessage += ",(" + xs + ";" + ys + ( _dfs2FileIn.OkHeader ? "" : ";" + KZp[i]) + ")";
                 }
                 writer.WriteLine(logMessage);
@@ -1067,15 +1067,22 @@ namespace EvnoMex
                     {
                         logMessage += ",";
                         // No-data values are written as empty fields.
-                        if (valuesCSV[i, j] != NoData0) logMessage += valuesCSV[i, j].ToString();
+                        if (valuesCSV[i, j] != NoData0) logMessage += valuesCSV[i, j].ToString(CultureInfo.InvariantCulture);
                     }
                     writer.WriteLine(logMessage);
                 }
                 writer.Close();
                 string parameter = '"'.ToString();
                 // Excel is opened on the result only in interactive runs, with the path quoted so
-                // spaces survive.
-                if (!_quietMode) Process.Start("excel", parameter + Path.Combine(_dfs2FileIn.FilePath, csvFilename) + parameter);
+                // spaces survive; the file stays written when Excel cannot be started.
+                try
+                {
+                    if (!_quietMode) Process.Start("excel", parameter + Path.Combine(_dfs2FileIn.FilePath, csvFilename) + parameter);
+                }
+                catch
+                {
+                    _logfile.WriteLine("  written, but not opened in Excel.");
+                }
             }
             catch
             {

@@ -1,7 +1,9 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -43,13 +45,22 @@ namespace EvnoMex.Tests
         }
 
         [Fact]
-        public void BilinearWeighsTheCellsAroundThePoint()
+        public void BilinearWeighsTheCellsAroundThePointAndKeepsTheCsvFieldsUnderADecimalComma()
         {
-            string shape = Shape(150, 120, "S1", 0), grid = Grid(0);
-            OnFormThread(() => RunWindow(shape, grid, form => Field<ComboBox>(form, "comboBox_RM").SelectedIndex = 1));
+            string shape = Shape(160, 120, "S1", 0), grid = Grid(0);
+            OnFormThread(() =>
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                RunWindow(shape, grid, form => Field<ComboBox>(form, "comboBox_RM").SelectedIndex = 1);
+            });
 
-            // 0.3 * cell(0,1) + 0.7 * cell(1,1)
-            Assert.Equal(new float[,] { { 8, 108 } }, ReadDfs0(Path.Combine(Dir, "grid.dfs2_1_1.dfs0")).values);
+            // kx = 1.1, ky = 0.7: 0.3 * (0.9 * cell(0,1) + 0.1 * cell(0,2)) + 0.7 * (0.9 * cell(1,1) + 0.1 * cell(1,2))
+            float[,] values = ReadDfs0(Path.Combine(Dir, "grid.dfs2_1_1.dfs0")).values;
+            Assert.Equal(8.1, values[0, 0], 4);
+            Assert.Equal(108.1, values[0, 1], 4);
+            string[] csv = File.ReadAllLines(Path.Combine(Dir, "grid.dfs2_1.csv"));
+            Assert.Equal(",,,(kx;ky)->,(1.10;0.70)", csv[0]);
+            Assert.Equal(new[] { "0", "0", "Level", "8.1" }, csv[2].Split(',').Where((f, i) => i != 1));
         }
 
         [Fact]
