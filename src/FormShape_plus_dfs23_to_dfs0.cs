@@ -626,7 +626,7 @@ namespace EvnoMex
             // Cells that are never written keep the no-data value, which the CSV writer turns into
             // empty fields.
             var valuesCSV = Math2D.Uniform(_nXYfs, n, _dfs2FileIn.NoDataValue);
-            int[] KZpCSV = new int[n];
+            int[] KICSV = new int[n];
             int[] KTCSV = new int[n];
             int[] KZCSV = new int[n];
             // Running column counter shared by the CSV arrays and the remaining-time estimate; it
@@ -707,7 +707,7 @@ namespace EvnoMex
                             valuesCSV[j, kp] = values[j];
                         }
                         KTCSV[kp] = k;
-                        KZpCSV[kp] = _dfs2FileIn.kI;
+                        KICSV[kp] = _dfs2FileIn.kI;
                         kp++;
                         toolStripProgressBar1.Value++;
                     }
@@ -719,7 +719,7 @@ namespace EvnoMex
                 SaveValuesToCsv(
                     csvFilename,
                     auxString[0],
-                    kz, KZpCSV, KTCSV, KZCSV,
+                    kz, KICSV, KTCSV, KZCSV,
                     valuesCSV,
                     _dfs2FileIn.NoDataValue
                 );
@@ -799,7 +799,7 @@ namespace EvnoMex
                                 valuesCSV[i, kp] = values[i];
                             }
                             KTCSV[kp] = k;
-                            KZpCSV[kp] = _dfs3FileIn.kI;
+                            KICSV[kp] = _dfs3FileIn.kI;
                             KZCSV[kp] = kk;
                             kp++;
                         }
@@ -815,7 +815,7 @@ namespace EvnoMex
                 SaveValuesToCsv(
                     csvFilename,
                     auxString[0],
-                    kz, KZpCSV, KTCSV, KZCSV,
+                    kz, KICSV, KTCSV, KZCSV,
                     valuesCSV,
                     _dfs3FileIn.NoDataValue
                 );
