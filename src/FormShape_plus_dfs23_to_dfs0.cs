@@ -882,7 +882,7 @@ namespace EvnoMex
             if (nListXY < _nXYfs)
             {
                 // Shown whenever the sampling was limited to the first station.
-                MessageBox.Show("Only the first " + 1.ToString("0") + " station data is saved.", "Trial version notification", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show("Only the first " + _nMaxFree.ToString("0") + " station data is saved.", "Trial version notification", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
 
             if (!_quietMode) _logfile.Display();
@@ -958,7 +958,7 @@ namespace EvnoMex
                 double KXd = _fsX[i] - _dfs2FileIn.Easting;
                 double KYd = _fsY[i] - _dfs2FileIn.Northing;
                 //Rotating from global to local coordinates
-                double radians = _dfs2FileIn.Rotation / 180 * 3.14159265358979323846;
+                double radians = _dfs2FileIn.Rotation / 180 * Math.PI;
                 double cosPhi = Math.Cos(radians);
                 double sinPhi = Math.Sin(radians);
                 SIx =   KXd * cosPhi - KYd * sinPhi;
@@ -1072,12 +1072,12 @@ namespace EvnoMex
                     writer.WriteLine(logMessage);
                 }
                 writer.Close();
-                string parameter = '"'.ToString();
+                string quote = "\"";
                 // Excel is opened on the result only in interactive runs, with the path quoted so
                 // spaces survive; the file stays written when Excel cannot be started.
                 try
                 {
-                    if (!_quietMode) Process.Start("excel", parameter + Path.Combine(_dfs2FileIn.FilePath, csvFilename) + parameter);
+                    if (!_quietMode) Process.Start("excel", quote + Path.Combine(_dfs2FileIn.FilePath, csvFilename) + quote);
                 }
                 catch
                 {
@@ -1342,7 +1342,7 @@ namespace EvnoMex
         {
             // The mirroring below runs only on user changes; during loading the bounds are just
             // reset.
-            decimal value = default(decimal);
+            decimal value = 0;
             if (!_okChanging)
             {
                 // The value is mirrored to keep the same physical layer under the other
